@@ -470,15 +470,15 @@ namespace Riptide.Common
             theTable.Range.ParagraphFormat.SpaceAfter = 6;
 
             // write each row
-            for ( int i = 1; i < list.Count; ++i )
+            for ( int i = 0; i < list.Count; ++i )
             {
                 // store word
                 String theWord = list[i].Word;
-                theTable.Cell( i, 1 ).Range.Text = theWord;
+                theTable.Cell( i + 1, 1 ).Range.Text = theWord;
 
                 // index entry string
                 theWord = GetIndexEntry( list[i].Word );
-                theTable.Cell( i, 2 ).Range.Text = theWord;
+                theTable.Cell( i + 1, 2 ).Range.Text = theWord;
             }
         }
 
@@ -1281,7 +1281,8 @@ namespace Riptide.Common
 
                             w2[ i ] = newEntry;
 
-                            i += 3;
+                            // Y is in the phrase now, so the scan goes on with the word after it
+                            i += 1;
                         }
                     }
                     // 2 words
@@ -1310,7 +1311,7 @@ namespace Riptide.Common
 
                             w2[ i ] = newEntry;
 
-                            i += 2;
+                            i += 1;
                         }
                     }
                 }
