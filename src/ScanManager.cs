@@ -343,11 +343,6 @@ namespace Riptide.Common
                         // indivdual page counter
                         whichObject = page;
 
-                        // this is where we call back to the "outside world"
-                        _status.SetProgress( ((float)page / (float)totalPagesInFile) * 0.8f ); // progress bar @ 80%
-                        _status.UpdateStatus( "Processing page " + page );
-
-
                         // go to the particular page
                         range = ((Word._Document)((Word._Document)theDoc).ActiveWindow.Document).GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
 
@@ -358,6 +353,10 @@ namespace Riptide.Common
                         // Same page bounds and stop test as in the three-argument overload.
                         range.End = range2.Start - 1;
                         if ( range.Start >= range2.Start - 1 ) break;
+
+                        // this is where we call back to the "outside world"
+                        _status.SetProgress( ((float)page / (float)totalPagesInFile) * 0.8f ); // progress bar @ 80%
+                        _status.UpdateStatus( "Processing page " + page );
 
 
                         // convert to text
