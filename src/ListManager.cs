@@ -11,7 +11,7 @@ namespace Riptide.Common
     public class ListManager
     {
         private static ListManager _instance;
-        private static Hashtable nouns;
+        private Hashtable nouns = Load( "Nouns.txt" );
 
         public Hashtable StopWords = Load( "StopWords.txt" );
         // with their final period: "mr."
@@ -40,9 +40,7 @@ namespace Riptide.Common
         // a proper noun, or a word on the noun list
         public static bool IsNoun( String word )
         {
-            if ( nouns == null )
-                nouns = Load( "Nouns.txt" );
-            return Char.IsUpper( word[ 0 ] ) || nouns.ContainsKey( word.ToLower() );
+            return Char.IsUpper( word[ 0 ] ) || GetInstance().nouns.ContainsKey( word.ToLower() );
         }
 
         private static Hashtable Load( String listName )
