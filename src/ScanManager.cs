@@ -183,7 +183,7 @@ namespace Riptide.Common
             Word.Range range2 = null;
 
             // Each pass reads one page, from its start to one character before the next page's
-            // start. The loop also ends when the range start reaches the end of the content.
+            // start, or to the end of the content on the last page, after which the loop ends.
             do
             {
                 Console.WriteLine( "page " + page );
@@ -198,11 +198,11 @@ namespace Riptide.Common
                 whichObject = page + 1; //since it's 1-based, this will give us the beginning of the next page
                 range2 = ((Word._Document)((Word._Document)theDoc).ActiveWindow.Document).GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
 
-                // Trims the page range to end one character before the next page starts. When the
-                // GoTo for page + 1 lands no further than that point, there is no later page to
-                // bound this one, and the loop ends.
-                range.End = range2.Start - 1;
-                if ( range.Start >= range2.Start - 1 )
+                // Trims the page range to end one character before the next page starts. On the
+                // last page the GoTo for page + 1 lands on this page's start again, so the page
+                // runs to the end of the content. An empty page ends the loop.
+                range.End = range2.Start > range.Start ? range2.Start - 1 : theDoc.Content.End;
+                if ( range.Start >= range.End )
                     break;
 
 
@@ -225,7 +225,7 @@ namespace Riptide.Common
                 // increment page number
                 ++page;
             }
-            while ( range.Start < theDoc.Content.End );
+            while ( range.End < theDoc.Content.End );
 
 
             // store w1 = inverted list
@@ -351,8 +351,8 @@ namespace Riptide.Common
                         range2 = ((Word._Document)((Word._Document)theDoc).ActiveWindow.Document).GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
 
                         // Same page bounds and stop test as in the three-argument overload.
-                        range.End = range2.Start - 1;
-                        if ( range.Start >= range2.Start - 1 ) break;
+                        range.End = range2.Start > range.Start ? range2.Start - 1 : theDoc.Content.End;
+                        if ( range.Start >= range.End ) break;
 
                         // this is where we call back to the "outside world"
                         _status.SetProgress( ((float)page / (float)totalPagesInFile) * 0.8f ); // progress bar @ 80%
@@ -381,7 +381,7 @@ namespace Riptide.Common
                     // increment page number
                     ++page;
                 }
-                while ( range.Start < theDoc.Content.End && ( !isTrial || ( isTrial && !( page > MAXPAGES ) ) ) );
+                while ( range.End < theDoc.Content.End && ( !isTrial || ( isTrial && !( page > MAXPAGES ) ) ) );
 
 
                 // store w1 = inverted list

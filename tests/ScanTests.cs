@@ -127,7 +127,7 @@ namespace Riptide.Common.Tests
             };
             manager.PerformScan( dir, dir );
 
-            Assert.Equal( "Hans sailed.\fRome.\r", copied );
+            Assert.Equal( "Hans sailed.\fRome.\r\n", copied );
         }
     }
 }

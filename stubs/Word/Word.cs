@@ -109,15 +109,12 @@ namespace Microsoft.Office.Interop.Word
             return new Range( this, (int)Start, (int)End );
         }
 
-        // a collapsed range at the start of page Count, or at the end for a page past the last
+        // a collapsed range at the start of page Count; like Word, a page past the last gives the last
         public Range GoTo( ref object What, ref object Which, ref object Count, ref object Name )
         {
             int start = 0;
-            for ( int page = 1; page < (int)Count && start < Text.Length; ++page )
-            {
-                int pageBreak = Text.IndexOf( '\f', start );
-                start = pageBreak < 0 ? Text.Length : pageBreak + 1;
-            }
+            for ( int page = 1; page < (int)Count && Text.IndexOf( '\f', start ) >= 0; ++page )
+                start = Text.IndexOf( '\f', start ) + 1;
             return new Range( this, start, start );
         }
 
@@ -163,9 +160,10 @@ namespace Microsoft.Office.Interop.Word
             Range = range;
         }
 
+        // like Word, a paragraph mark is copied as a line break
         public void Copy()
         {
-            System.Windows.Forms.Clipboard.SetText( Range.Text );
+            System.Windows.Forms.Clipboard.SetText( Range.Text.Replace( "\r", "\r\n" ) );
         }
 
         public void WholeStory()
