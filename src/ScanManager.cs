@@ -1251,8 +1251,8 @@ namespace Riptide.Common
                 {
                     InvertedEntry nextEntry1, nextEntry2, nextEntry3;
 
-                    // 3 words
-                    if ( i >= 2 && i < w1.Count - 1 )// the "of" must be nice and safe in the middle
+                    // 3 words; without "the" before X, the 2-word form is tried
+                    if ( i >= 2 && i < w1.Count - 1 && this.IsStopword( w1[ i - 2 ], "the" ) )// the "of" must be nice and safe in the middle
                     {
                         nextEntry1 = w1[ i - 2 ];
                         nextEntry2 = w1[ i - 1 ];
@@ -1292,8 +1292,8 @@ namespace Riptide.Common
 
                         // For "X of Y" with neither a stop word, the phrase takes X's data and
                         // sits at the "of" position. With MSWORDIDX false, "Writings of Hans"
-                        // becomes "Hans, Writings of Hans"; with it true, it stays "Writings of
-                        // Hans".
+                        // becomes "Hans, Writings of", as in the 3-word form; with it true, it
+                        // stays "Writings of Hans".
                         if ( !nextEntry1.IsStopWord && !nextEntry2.IsStopWord )
                         {
                             w2[ i - 1 ] = InvertedEntry.NULLENTRY;
@@ -1305,7 +1305,7 @@ namespace Riptide.Common
                             if ( MSWORDIDX )
                                 newEntry.Word = nextEntry1.Word + " of " + nextEntry2.Word;
                             else
-                                newEntry.Word = nextEntry2.Word + ", " + nextEntry1.Word + " of " + nextEntry2.Word;
+                                newEntry.Word = nextEntry2.Word + ", " + nextEntry1.Word + " of ";
 
 
                             w2[ i ] = newEntry;

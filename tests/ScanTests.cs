@@ -90,9 +90,10 @@ namespace Riptide.Common.Tests
         [Fact]
         public void ScanJoinsOfPhrasesAndProperNames()
         {
-            String book = Doc( "names.doc", "She read the Writings of Hans Paris was far from New York City." );
+            String book = Doc( "names.doc", "She read the Writings of Hans Paris was far from New York City. Berlin kept a History of Rome Vienna had sent." );
 
-            Assert.Equal( "Hans\t Writings of \t1\nNew York City\t\t1\nParis\t\t1\n", Scan( book, 0, false, ScanManager.OutputFormat.FORMAT_CSV ) );
+            Assert.Equal( "Berlin\t\t1\nHans\t Writings of \t1\nNew York City\t\t1\nParis\t\t1\nRome\t History of \t1\nVienna\t\t1\n",
+                Scan( book, 0, false, ScanManager.OutputFormat.FORMAT_CSV ) );
         }
 
         [Fact]
