@@ -418,6 +418,14 @@ namespace Riptide.Common
             catch ( Exception e )
             {
                 Console.WriteLine( e );
+
+                // quit the hidden Word started above, with the document it holds open
+                if ( wordApp != null )
+                {
+                    object missing = Type.Missing;
+                    wordApp.Quit( ref missing, ref missing, ref missing );
+                    wordApp = null;
+                }
             }
 
             // Runs even after a caught exception, so the window closes on failure as well as on
@@ -942,7 +950,7 @@ namespace Riptide.Common
                 if ( Int32.TryParse( entry.Word, out throwaway ) )
                     continue;
 
-                if ( entry.Word.Length == 1 && entry.Word[ 0 ] < 'z' )
+                if ( entry.Word.Length == 1 && Char.IsLower( entry.Word[ 0 ] ) )
                     continue;
 
                 // As to single letter capitals, if the capital is a stopword it will never be indexed no matter how many times it occurs in the book.
