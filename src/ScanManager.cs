@@ -1262,13 +1262,11 @@ namespace Riptide.Common
                     // 3 words; without "the" before X, the 2-word form is tried
                     if ( i >= 2 && i < w1.Count - 1 && this.IsStopword( w1[ i - 2 ], "the" ) )// the "of" must be nice and safe in the middle
                     {
-                        nextEntry1 = w1[ i - 2 ];
                         nextEntry2 = w1[ i - 1 ];
                         nextEntry3 = w1[ i + 1 ];
 
-                        // start scanning if you find "the _of_ "
-                        if ( this.IsStopword( nextEntry1, "the" )
-                            && nextEntry2.IsStopWord == false
+                        // "the _of_ ": X and Y must not be stop words
+                        if ( nextEntry2.IsStopWord == false
                             && nextEntry3.IsStopWord == false )
                         {
                             // duplicate their position in a new entry, modified from what's there.

@@ -113,8 +113,12 @@ namespace Microsoft.Office.Interop.Word
         public Range GoTo( ref object What, ref object Which, ref object Count, ref object Name )
         {
             int start = 0;
-            for ( int page = 1; page < (int)Count && Text.IndexOf( '\f', start ) >= 0; ++page )
-                start = Text.IndexOf( '\f', start ) + 1;
+            int pageBreak = Text.IndexOf( '\f' );
+            for ( int page = 1; page < (int)Count && pageBreak >= 0; ++page )
+            {
+                start = pageBreak + 1;
+                pageBreak = Text.IndexOf( '\f', start );
+            }
             return new Range( this, start, start );
         }
 
