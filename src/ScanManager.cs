@@ -158,7 +158,7 @@ namespace Riptide.Common
 
 
             // intialize a range of the whole document
-            Word.Range range = ((Word._Document)((Word._Document)theDoc).ActiveWindow.Document).Range( ref start, ref end );
+            Word.Range range = theDoc.ActiveWindow.Document.Range( ref start, ref end );
 
             // just set to whatever
             object whichObject = 1;
@@ -192,11 +192,11 @@ namespace Riptide.Common
                 whichObject = page;
 
                 // go to the particular page
-                range = ((Word._Document)((Word._Document)theDoc).ActiveWindow.Document).GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
+                range = theDoc.ActiveWindow.Document.GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
 
                 // go to the start of the next page
                 whichObject = page + 1; //since it's 1-based, this will give us the beginning of the next page
-                range2 = ((Word._Document)((Word._Document)theDoc).ActiveWindow.Document).GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
+                range2 = theDoc.ActiveWindow.Document.GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
 
                 // Trims the page range to end one character before the next page starts. On the
                 // last page the GoTo for page + 1 lands on this page's start again, so the page
@@ -208,13 +208,13 @@ namespace Riptide.Common
 
                 // convert to text
                 range.Select();
-                ((Word._Document)theDoc).ActiveWindow.Selection.Copy();
+                theDoc.ActiveWindow.Selection.Copy();
 
                 // Page text passes through the system clipboard, so the calling thread must be
                 // STA, and whatever the user had copied is replaced. If the clipboard holds no
                 // text, GetData returns null and ToString throws.
                 IDataObject dataInClip = Clipboard.GetDataObject();
-                String stringInClip = (String)dataInClip.GetData( DataFormats.Text ).ToString();
+                String stringInClip = dataInClip.GetData( DataFormats.Text ).ToString();
 
                 // add page contents to inverted list
                 AddToInvertedList( w1, stringInClip, page );
@@ -306,7 +306,7 @@ namespace Riptide.Common
                  *****************/
 
                 // intialize a range of the whole document
-                Word.Range range = ((Word._Document)((Word._Document)theDoc).ActiveWindow.Document).Range( ref start, ref end );
+                Word.Range range = theDoc.ActiveWindow.Document.Range( ref start, ref end );
 
                 // just set to whatever
                 object whichObject = 1;
@@ -344,27 +344,27 @@ namespace Riptide.Common
                         whichObject = page;
 
                         // go to the particular page
-                        range = ((Word._Document)((Word._Document)theDoc).ActiveWindow.Document).GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
+                        range = theDoc.ActiveWindow.Document.GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
 
                         // go to the start of the next page
                         whichObject = page + 1; //since it's 1-based, this will give us the beginning of the next page
-                        range2 = ((Word._Document)((Word._Document)theDoc).ActiveWindow.Document).GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
+                        range2 = theDoc.ActiveWindow.Document.GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
 
                         // Same page bounds and stop test as in the three-argument overload.
                         range.End = range2.Start > range.Start ? range2.Start - 1 : theDoc.Content.End;
                         if ( range.Start >= range.End ) break;
 
                         // this is where we call back to the "outside world"
-                        _status.SetProgress( ((float)page / (float)totalPagesInFile) * 0.8f ); // progress bar @ 80%
+                        _status.SetProgress( (float)page / totalPagesInFile * 0.8f ); // progress bar @ 80%
                         _status.UpdateStatus( "Processing page " + page );
 
 
                         // convert to text
                         range.Select();
-                        ((Word._Document)theDoc).ActiveWindow.Selection.Copy();
+                        theDoc.ActiveWindow.Selection.Copy();
 
                         IDataObject dataInClip = Clipboard.GetDataObject();
-                        String stringInClip = (String)dataInClip.GetData( DataFormats.Text ).ToString();
+                        String stringInClip = dataInClip.GetData( DataFormats.Text ).ToString();
 
                         // add page contents to inverted list
                         AddToInvertedList( w1, stringInClip, page + pageOffset );
@@ -381,7 +381,7 @@ namespace Riptide.Common
                     // increment page number
                     ++page;
                 }
-                while ( range.End < theDoc.Content.End && ( !isTrial || ( isTrial && !( page > MAXPAGES ) ) ) );
+                while ( range.End < theDoc.Content.End && ( !isTrial || page <= MAXPAGES ) );
 
 
                 // store w1 = inverted list
@@ -763,7 +763,7 @@ namespace Riptide.Common
             theDoc.ActiveWindow.Selection.Copy();
 
             IDataObject dataInClip = Clipboard.GetDataObject();
-            String stringInClip = (String)dataInClip.GetData( DataFormats.Text ).ToString();
+            String stringInClip = dataInClip.GetData( DataFormats.Text ).ToString();
 
             theDoc.Close( ref missing, ref missing, ref missing );
         }
