@@ -161,7 +161,7 @@ namespace Riptide.Common
             Word.Range range = theDoc.ActiveWindow.Document.Range( ref start, ref end );
 
             // just set to whatever
-            object whichObject = 1;
+            object goToPage = 1;
 
 
             // page text counter
@@ -170,10 +170,10 @@ namespace Riptide.Common
 
 
             // fields
-            object Param1 = (Word.WdGoToItem)1;
-            // GoTo item and direction shared by every page jump; whichObject supplies the 1-based
+            object goToItem = Word.WdGoToItem.wdGoToPage;
+            // GoTo item and direction shared by every page jump; goToPage supplies the 1-based
             // page number.
-            object Param2 = (Word.WdGoToDirection)1;
+            object goToDirection = Word.WdGoToDirection.wdGoToAbsolute;
 
             // create the w1 time of inverted list
             List<InvertedEntry> w1 = new List<InvertedEntry>();
@@ -189,14 +189,14 @@ namespace Riptide.Common
                 Console.WriteLine( "page " + page );
 
                 // indivdual page counter
-                whichObject = page;
+                goToPage = page;
 
                 // go to the particular page
-                range = theDoc.ActiveWindow.Document.GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
+                range = theDoc.ActiveWindow.Document.GoTo(ref goToItem, ref goToDirection, ref goToPage, ref missing);
 
                 // go to the start of the next page
-                whichObject = page + 1; //since it's 1-based, this will give us the beginning of the next page
-                range2 = theDoc.ActiveWindow.Document.GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
+                goToPage = page + 1; //since it's 1-based, this will give us the beginning of the next page
+                range2 = theDoc.ActiveWindow.Document.GoTo(ref goToItem, ref goToDirection, ref goToPage, ref missing);
 
                 // Trims the page range to end one character before the next page starts. On the
                 // last page the GoTo for page + 1 lands on this page's start again, so the page
@@ -280,13 +280,12 @@ namespace Riptide.Common
 
                 Console.WriteLine( inputFilename );
 
-                object objMissing = missing;
                 object objFilename = inputFilename;
 
                 // open the file
-                Microsoft.Office.Interop.Word.Document theDoc = wordApp.Documents.Open( ref objFilename, ref objMissing, ref objMissing,
-                    ref objMissing, ref objMissing, ref objMissing, ref objMissing, ref objMissing, ref objMissing,
-                    ref objMissing, ref objMissing, ref objMissing );
+                Word.Document theDoc = wordApp.Documents.Open( ref objFilename, ref missing, ref missing,
+                    ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
+                    ref missing, ref missing, ref missing );
 
                 // init start and end of documents
                 object start = 0;
@@ -296,9 +295,9 @@ namespace Riptide.Common
 
                 // Passed as IncludeFootnotesAndEndnotes, so footnotes and endnotes are left out of
                 // the count.
-                object missingObject = false;
+                object includeFootnotesAndEndnotes = false;
                 // find out how many pages
-                int totalPagesInFile = theDoc.ComputeStatistics( Word.WdStatistic.wdStatisticPages, ref missingObject );
+                int totalPagesInFile = theDoc.ComputeStatistics( Word.WdStatistic.wdStatisticPages, ref includeFootnotesAndEndnotes );
 
                 /*****************
                  * end overhead junk
@@ -309,7 +308,7 @@ namespace Riptide.Common
                 Word.Range range = theDoc.ActiveWindow.Document.Range( ref start, ref end );
 
                 // just set to whatever
-                object whichObject = 1;
+                object goToPage = 1;
 
 
                 // page text counter
@@ -318,8 +317,8 @@ namespace Riptide.Common
 
 
                 // fields
-                object Param1 = (Word.WdGoToItem)1;
-                object Param2 = (Word.WdGoToDirection)1;
+                object goToItem = Word.WdGoToItem.wdGoToPage;
+                object goToDirection = Word.WdGoToDirection.wdGoToAbsolute;
 
                 // create the w1 time of inverted list
                 List<InvertedEntry> w1 = new List<InvertedEntry>();
@@ -341,14 +340,14 @@ namespace Riptide.Common
                         Console.WriteLine( "page " + page );
 
                         // indivdual page counter
-                        whichObject = page;
+                        goToPage = page;
 
                         // go to the particular page
-                        range = theDoc.ActiveWindow.Document.GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
+                        range = theDoc.ActiveWindow.Document.GoTo(ref goToItem, ref goToDirection, ref goToPage, ref missing);
 
                         // go to the start of the next page
-                        whichObject = page + 1; //since it's 1-based, this will give us the beginning of the next page
-                        range2 = theDoc.ActiveWindow.Document.GoTo(ref Param1, ref Param2, ref whichObject, ref missing);
+                        goToPage = page + 1; //since it's 1-based, this will give us the beginning of the next page
+                        range2 = theDoc.ActiveWindow.Document.GoTo(ref goToItem, ref goToDirection, ref goToPage, ref missing);
 
                         // Same page bounds and stop test as in the three-argument overload.
                         range.End = range2.Start > range.Start ? range2.Start - 1 : theDoc.Content.End;
