@@ -236,8 +236,7 @@ namespace Riptide.Common
 
 
             // The index file is "<ticks>.csv" inside destDir, with tab-separated contents.
-            string destDocIDNEW = destDocID + ".csv";
-            OutputCSVIndex( w7, destDir, destDocIDNEW );
+            OutputCSVIndex( w7, destDir, destDocID + ".csv" );
 
             // close the document
             theDoc.Close( ref missing, ref missing, ref missing );
@@ -1243,9 +1242,6 @@ namespace Riptide.Common
             int i = 0;
             while ( i < w1.Count )
             {
-                String ourWord = w1[ i ].Word.Trim();
-                String tempString = ourWord.ToLower();
-
                 // Every slot is copied before any rewrite, so entries outside a phrase pass
                 // through unchanged. An "of" counts only if it is flagged as a stop word and
                 // equals "of" ignoring case.
