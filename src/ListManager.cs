@@ -20,7 +20,7 @@ namespace Riptide.Common
         public Hashtable SplitChars = new Hashtable();
         public Hashtable CommonPhrases = Load( "CommonPhrases.txt" );
         // words that are not nouns: verbs, adjectives, adverbs
-        public Hashtable PartOfSpech = Load( "PartOfSpeech.txt" );
+        public Hashtable PartOfSpeech = Load( "PartOfSpeech.txt" );
         public Hashtable HiFreqWords = Load( "HiFreqWords.txt" );
         public Hashtable FirstNames = Load( "FirstNames.txt" );
 

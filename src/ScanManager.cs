@@ -961,8 +961,8 @@ namespace Riptide.Common
 
 
 
-                // PartOfSpech is matched against the lowercased word.
-                if (ListManager.GetInstance().PartOfSpech.ContainsKey( entry.Word.ToLower() ))
+                // PartOfSpeech is matched against the lowercased word.
+                if (ListManager.GetInstance().PartOfSpeech.ContainsKey( entry.Word.ToLower() ))
                     continue;
 
                 // at this point, word is strong, so no scrubbing is done
