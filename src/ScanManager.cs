@@ -379,7 +379,7 @@ namespace Riptide.Common
                     // increment page number
                     ++page;
                 }
-                while ( range.End < theDoc.Content.End && ( !isTrial || page <= MAXPAGES ) );
+                while ( range.End < theDoc.Content.End && ( !isTrial || ( isTrial && !( page > MAXPAGES ) ) ) );
 
 
                 // store w1 = inverted list
